@@ -533,6 +533,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
 
             menu.MenuItems.Add(item2);
             menu.MenuItems.Add(item);
+            menu.MenuItems.Add(item3);
             menu.Show(treeView, new Point(e.X, e.Y));
 
         }

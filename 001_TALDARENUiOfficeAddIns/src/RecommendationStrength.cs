@@ -1,0 +1,7 @@
+namespace TALDAREN.Ui.Office.AddIns
+{
+    public enum RecommendationStrength
+    {
+        Uncertain
+    } // enum RecommendationStrength
+} // namespace TALDAREN.Ui.Office.AddIns

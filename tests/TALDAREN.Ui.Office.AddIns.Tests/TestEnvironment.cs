@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using TALDAREN.Ui.Office.AddIns.Desktop;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TALDAREN.Ui.Office.AddIns.Tests
+{
+    /// <summary>
+    /// One Desktop stand-in on a loopback port for the whole run, a conversation store and a filing
+    /// store in temporary folders, and a timer to drive the modal dialogs.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "addins-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Store = Path.Combine(Root, "store");
+        public static readonly string Address;
+        public static readonly DesktopService Desktop;
+
+        static TestEnvironment()
+        {
+            // On Mono ApplicationData, and so the conversation store, follows XDG_CONFIG_HOME.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Address = string.Format("net.tcp://localhost:{0}/Desktop", port);
+            Environment.SetEnvironmentVariable(OutlookBridgeConstants.URIENV, Address);
+            Desktop = new DesktopService(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "desktop-data.xml"), Store);
+            DesktopService.Host(Desktop, Address);
+        }
+
+        public static string NewFile(string name, string text)
+        {
+            string directory = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>
+        /// Runs the action on the first shown form of type T (by type name, for Mono's message box)
+        /// once the modal loop that is about to start shows it.
+        /// </summary>
+        public static void WhenShown(string typeName, Action<Form> action)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible);
+                if (form != null)
+                {
+                    timer.Stop();
+                    action(form);
+                }
+            };
+            timer.Start();
+        }
+    }
+}
