@@ -32,7 +32,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             listener.Stop();
             Address = string.Format("net.tcp://localhost:{0}/Desktop", port);
             Environment.SetEnvironmentVariable(OutlookBridgeConstants.URIENV, Address);
-            Desktop = new DesktopService(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "desktop-data.xml"), Store);
+            Desktop = new DesktopService(Path.Combine(Path.GetDirectoryName(typeof(TestEnvironment).Assembly.Location), "desktop-data.xml"), Store);
             DesktopService.Host(Desktop, Address);
         }
 
