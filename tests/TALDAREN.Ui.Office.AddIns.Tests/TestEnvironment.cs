@@ -36,6 +36,17 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             DesktopService.Host(Desktop, Address);
         }
 
+        /// <summary>
+        /// Empties the conversation store, which lies under the temporary folder.
+        /// </summary>
+        public static void EmptyConversationStore()
+        {
+            foreach (string directory in Directory.GetDirectories(MailItemUtil.ConversationDirectory))
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
         public static string NewFile(string name, string text)
         {
             string directory = Path.Combine(Root, Guid.NewGuid().ToString("N"));
