@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using TALDAREN.Ui.Office.AddIns.Desktop;
 using Xunit;
@@ -73,6 +75,20 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next message box and returns the list that its text will be added to.
+        /// </summary>
+        public static List<string> AnswerMessageBox(DialogResult answer)
+        {
+            List<string> texts = new List<string>();
+            WhenShown("MessageBoxForm", form =>
+            {
+                texts.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                form.DialogResult = answer;
+            });
+            return texts;
         }
     }
 }
