@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -71,10 +72,85 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                 if (form != null)
                 {
                     timer.Stop();
-                    action(form);
+                    try
+                    {
+                        action(form);
+                    }
+                    catch (Exception exception)
+                    {
+                        // Out of the modal loop the caller would show it in a message box that
+                        // nobody answers: the test fails on what the closed form gave instead.
+                        Console.Error.WriteLine(exception);
+                        form.Close();
+                    }
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// A dialog's private control.
+        /// </summary>
+        public static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>
+        /// Raises a control's event as its own input would, through its protected On... method.
+        /// </summary>
+        public static void Raise(Control control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>
+        /// Clicks the item of the context menu that is about to pop up, and returns the list that
+        /// the texts of all its items will be added to. Mono's menu loop runs no timers, so a
+        /// thread finds the popup and has its own thread click the item.
+        /// </summary>
+        public static List<string> ChooseFromContextMenu(string itemText)
+        {
+            List<string> texts = new List<string>();
+            Assembly forms = typeof(Form).Assembly;
+            new System.Threading.Thread(() =>
+            {
+                for (int tries = 0; tries < 100 && texts.Count == 0; ++tries)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    IDictionary windows = (IDictionary)forms.GetType("System.Windows.Forms.Hwnd").GetField("windows", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    lock (windows)
+                    {
+                        windows = new Hashtable(windows);
+                    }
+                    foreach (object handle in windows.Keys)
+                    {
+                        Control popup = Control.FromHandle((IntPtr)handle);
+                        if (popup != null && popup.GetType().Name == "PopUpWindow" && popup.Visible)
+                        {
+                            Menu menu = Field<Menu>(popup, "menu");
+                            popup.BeginInvoke((Action)(() =>
+                            {
+                                foreach (MenuItem item in menu.MenuItems)
+                                {
+                                    if (item.Text == itemText)
+                                    {
+                                        item.PerformClick();
+                                    }
+                                }
+                                object tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+                                tracker.GetType().GetMethod("Deactivate", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(tracker, null);
+                            }));
+                            foreach (MenuItem item in menu.MenuItems)
+                            {
+                                texts.Add(item.Text);
+                            }
+                            break;
+                        }
+                    }
+                }
+            }).Start();
+            return texts;
         }
 
         /// <summary>
