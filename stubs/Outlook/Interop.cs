@@ -77,7 +77,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("3cc66937-bfb7-4443-9253-860b53d8526c"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Attachments : IEnumerable
     {
-        int Count { get; }
         Attachment Add(object Source, [Optional] object Type, [Optional] object Position, [Optional] object DisplayName);
     }
 
@@ -98,7 +97,6 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("307404d2-55f8-4590-87b8-f18b7f8d6198"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ItemProperty
     {
-        string Name { get; }
         object Value { get; set; }
     }
 }

@@ -124,14 +124,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Attachments Attachments { get { return attachments; } }
         public ItemProperties ItemProperties { get { return itemProperties; } }
 
-        /// <summary>
-        /// The values of the user properties added to the item, by name.
-        /// </summary>
-        public Dictionary<string, object> UserProperties
-        {
-            get { return itemProperties.Values; }
-        }
-
         public void Save()
         {
             if (string.IsNullOrEmpty(EntryID))
@@ -239,8 +231,6 @@ namespace Microsoft.Office.Interop.Outlook
     public class AttachmentsClass : Attachments
     {
         private readonly List<AttachmentClass> attachments = new List<AttachmentClass>();
-
-        public int Count { get { return attachments.Count; } }
 
         internal IEnumerable<string> Names
         {
