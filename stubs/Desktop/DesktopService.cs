@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.Xml;
 
@@ -65,6 +66,9 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
         public static ServiceHost Host(DesktopService service, string address)
         {
             ServiceHost host = new ServiceHost(service);
+            // The add-ins open a session for each call and leave it open, as the Desktop's clients
+            // do; Mono's default of ten sessions would soon hold every further call.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = int.MaxValue });
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             host.AddServiceEndpoint(typeof(IOfficeOutlookBridge), binding, address);
             host.AddServiceEndpoint(typeof(IOfficeWordBridge), binding, address);

@@ -14,7 +14,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
     {
         public DesktopJobTests()
         {
-            TestEnvironment.EmptyConversationStore();
+            TestEnvironment.Reset();
         }
 
         [Fact]
@@ -33,7 +33,6 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         [Fact]
         public void WordFilesByMatterNumber()
         {
-            OfficeUtil.Preferences.Remove("searchtext");
             string filename = TestEnvironment.NewFile("Application.docx", "mark");
             TestEnvironment.WhenShown("FileDetailsForm", form =>
             {

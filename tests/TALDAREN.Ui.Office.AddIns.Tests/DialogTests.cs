@@ -16,7 +16,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
     {
         public DialogTests()
         {
-            TestEnvironment.EmptyConversationStore();
+            TestEnvironment.Reset();
         }
 
         private static List<Folder> Tree()
@@ -107,11 +107,63 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                 TestEnvironment.ChooseFromContextMenu("Check All");
                 TestEnvironment.Raise(tree, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
                 Assert.Equal(new[] { "Offer", "offer.pdf" }, form.CheckedNodes.Select(node => node.Text).ToArray());
+
+                string code = null;
+                TestEnvironment.WhenShown("Form", shown =>
+                {
+                    code = shown.Text + ": " + shown.Controls[0].Text;
+                    shown.Close();
+                });
+                TestEnvironment.ChooseFromContextMenu("Get email code");
+                TestEnvironment.Raise(tree, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+                Assert.Equal("Email code - Offer: " + MailItemUtil.ToConversationSequenceId(mail), code);
             }
             finally
             {
                 form.Close();
             }
+        }
+
+        [Fact]
+        public void RecentlyUsedMatterIsSearchedWhenChosen()
+        {
+            OfficeUtil.AutoFile(new MailData { Filename = TestEnvironment.NewFile("Order.msg", "order") }, "1012", "Folder");
+            FileDetailsForm form = new FileDetailsForm();
+            form.Bridge = new WordBridgeProxy();
+            form.Filenames = new Dictionary<string, string> { { TestEnvironment.NewFile("y.docx", "y"), "y.docx" } };
+            form.Show();
+            try
+            {
+                ComboBox recentlyUsed = TestEnvironment.Field<ComboBox>(form, "recentlyUsedCombo");
+                Assert.Equal("HH-0002 - Debt recovery", recentlyUsed.Items[0].ToString());
+
+                recentlyUsed.SelectedIndex = 0;
+
+                Assert.Equal(new[] { "HH-0002" }, Column(TestEnvironment.Field<ListView>(form, "listView"), 2));
+                Assert.Equal("HH-0002 - Debt recovery", form.Details);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void RememberedFolderIsChosenWhereTheMattersTreeHoldsIt()
+        {
+            OfficeUtil.Preferences["defaultfolder"] = @"correspondence\Inbound";
+            string filename = TestEnvironment.NewFile("Notice.docx", "notice");
+            TestEnvironment.WhenShown("FileDetailsForm", form =>
+            {
+                ((FileDetailsForm)form).Search("Harbour");
+                ((FileDetailsForm)form).AcceptRecommendation();
+            });
+            int matterId;
+
+            Assert.Equal(RecommendationFilingResult.Filed, OfficeUtil.File(ref filename, "Notice.docx", string.Empty, false, out matterId));
+
+            Assert.Equal(Path.Combine(TestEnvironment.Store, "HH-0001", "Correspondence", "Inbound", "Notice.docx"), filename);
+            Assert.Equal(@"correspondence\Inbound", OfficeUtil.Preferences["defaultfolder"]);
         }
 
         [Fact]

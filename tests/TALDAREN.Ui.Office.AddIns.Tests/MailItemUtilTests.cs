@@ -9,7 +9,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
     {
         public MailItemUtilTests()
         {
-            TestEnvironment.EmptyConversationStore();
+            TestEnvironment.Reset();
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
 
         public OutlookFilingTests()
         {
-            TestEnvironment.EmptyConversationStore();
+            TestEnvironment.Reset();
         }
 
         private static MailItemClass SentMail(string subject, params string[] attachments)

@@ -40,8 +40,16 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         }
 
         /// <summary>
-        /// Empties the conversation store, which lies under the temporary folder.
+        /// Empties the conversation store, which lies under the temporary folder, and forgets the
+        /// search and folder that an earlier dialog left in the preferences.
         /// </summary>
+        public static void Reset()
+        {
+            OfficeUtil.Preferences.Remove("searchtext");
+            OfficeUtil.Preferences.Remove("defaultfolder");
+            EmptyConversationStore();
+        }
+
         public static void EmptyConversationStore()
         {
             foreach (string directory in Directory.GetDirectories(MailItemUtil.ConversationDirectory))
@@ -118,10 +126,11 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                 for (int tries = 0; tries < 100 && texts.Count == 0; ++tries)
                 {
                     System.Threading.Thread.Sleep(100);
-                    IDictionary windows = (IDictionary)forms.GetType("System.Windows.Forms.Hwnd").GetField("windows", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                    lock (windows)
+                    IDictionary live = (IDictionary)forms.GetType("System.Windows.Forms.Hwnd").GetField("windows", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    Hashtable windows;
+                    lock (live)
                     {
-                        windows = new Hashtable(windows);
+                        windows = new Hashtable(live);
                     }
                     foreach (object handle in windows.Keys)
                     {
