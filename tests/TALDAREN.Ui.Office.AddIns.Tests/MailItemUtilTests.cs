@@ -60,10 +60,10 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         {
             Guid conversationId = Guid.NewGuid();
 
-            string body = MailItemUtil.SetConversation("<html><BODY class=x><p>Hi</p></body></html>", MailItemUtil.OutlookBodyFormat.HTML, "Line 1\nLine 2", "Evolve", conversationId);
+            string body = MailItemUtil.SetConversation("<html><BODY class=x><p>Hi</p></body></html>", MailItemUtil.OutlookBodyFormat.HTML, "Line 1\nLine 2", "Desktop", conversationId);
 
             Assert.StartsWith("<html><BODY class=x>Line 1<br>Line 2<p>Hi</p><p class=MsoNormal>", body);
-            Assert.EndsWith(string.Format("[Evolve:{0}]<o:p></o:p></span></p></body></html>", conversationId), body);
+            Assert.EndsWith(string.Format("[Desktop:{0}]<o:p></o:p></span></p></body></html>", conversationId), body);
             Assert.Equal(new List<Guid> { conversationId }, MailItemUtil.ReadConversationIds(body));
         }
 
@@ -73,14 +73,14 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             Guid first = Guid.NewGuid();
             Guid second = Guid.NewGuid();
 
-            string body = MailItemUtil.SetConversation("Hello", MailItemUtil.OutlookBodyFormat.Plain, "Note: ", "Evolve", first);
-            body = MailItemUtil.SetConversation(body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Evolve", second);
-            body = MailItemUtil.SetConversation(body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Evolve", first);
+            string body = MailItemUtil.SetConversation("Hello", MailItemUtil.OutlookBodyFormat.Plain, "Note: ", "Desktop", first);
+            body = MailItemUtil.SetConversation(body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Desktop", second);
+            body = MailItemUtil.SetConversation(body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Desktop", first);
 
-            Assert.StartsWith(string.Format("Note: Hello\n\n[Evolve:{0}]", first), body);
+            Assert.StartsWith(string.Format("Note: Hello\n\n[Desktop:{0}]", first), body);
             Assert.Equal(new List<Guid> { first, second }, MailItemUtil.ReadConversationIds(body.ToUpperInvariant()));
             Assert.Empty(MailItemUtil.ReadConversationIds(null));
-            Assert.Equal("Hello", MailItemUtil.SetConversation("Hello", MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Evolve", Guid.Empty));
+            Assert.Equal("Hello", MailItemUtil.SetConversation("Hello", MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Desktop", Guid.Empty));
         }
 
         [Fact]
