@@ -27,6 +27,9 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
 
         static TestEnvironment()
         {
+            // A control would otherwise put its own synchronization context on the test thread,
+            // and xunit's continuations posted there would wait for a message loop that never runs.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             // On Mono ApplicationData, and so the conversation store, follows XDG_CONFIG_HOME.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -36,7 +39,13 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             Address = string.Format("net.tcp://localhost:{0}/Desktop", port);
             Environment.SetEnvironmentVariable(OutlookBridgeConstants.URIENV, Address);
             Desktop = new DesktopService(Path.Combine(Path.GetDirectoryName(typeof(TestEnvironment).Assembly.Location), "desktop-data.xml"), Store);
-            DesktopService.Host(Desktop, Address);
+            // Hosted from a thread of its own: a host opened under a test thread's synchronization
+            // context would have its calls wait for that thread, which is waiting for them.
+            DesktopService desktop = Desktop;
+            string address = Address;
+            System.Threading.Thread host = new System.Threading.Thread(() => DesktopService.Host(desktop, address));
+            host.Start();
+            host.Join();
         }
 
         /// <summary>
@@ -135,9 +144,11 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                     foreach (object handle in windows.Keys)
                     {
                         Control popup = Control.FromHandle((IntPtr)handle);
-                        if (popup != null && popup.GetType().Name == "PopUpWindow" && popup.Visible)
+                        Menu menu = (popup != null && popup.GetType().Name == "PopUpWindow") ? Field<Menu>(popup, "menu") : null;
+                        object tracker = (menu != null) ? typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu) : null;
+                        // A popup of an earlier menu may still be there: only the tracking one counts.
+                        if (tracker != null && Field<bool>(tracker, "active"))
                         {
-                            Menu menu = Field<Menu>(popup, "menu");
                             popup.BeginInvoke((Action)(() =>
                             {
                                 foreach (MenuItem item in menu.MenuItems)
@@ -147,7 +158,6 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
                                         item.PerformClick();
                                     }
                                 }
-                                object tracker = typeof(Menu).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
                                 tracker.GetType().GetMethod("Deactivate", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(tracker, null);
                             }));
                             foreach (MenuItem item in menu.MenuItems)
