@@ -67,8 +67,12 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
         {
             ServiceHost host = new ServiceHost(service);
             // The add-ins open a session for each call and leave it open, as the Desktop's clients
-            // do; Mono's default of ten sessions would soon hold every further call.
-            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = int.MaxValue });
+            // do. Mono's defaults (ten sessions, sixteen calls) would soon hold every further call,
+            // and each open session keeps a pool thread waiting on its socket, so the pool must
+            // start new threads at once.
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000, MaxConcurrentInstances = 1000 });
+            System.Threading.ThreadPool.SetMaxThreads(1000, 1000);
+            System.Threading.ThreadPool.SetMinThreads(1000, 1000);
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             host.AddServiceEndpoint(typeof(IOfficeOutlookBridge), binding, address);
             host.AddServiceEndpoint(typeof(IOfficeWordBridge), binding, address);

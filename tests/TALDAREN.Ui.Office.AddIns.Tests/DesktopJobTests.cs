@@ -137,26 +137,16 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         [Fact]
         public void EmailFilingSaysWhenTheDesktopIsNotRunning()
         {
-            TcpClosedPort(() =>
+            // No address at all: a refused connection in this process would leave Mono's
+            // in-process listener of the Desktop stand-in accepting no further sessions.
+            Environment.SetEnvironmentVariable(OutlookBridgeConstants.URIENV, null);
+            try
             {
                 List<string> messages = TestEnvironment.AnswerMessageBox(DialogResult.OK);
                 Dictionary<string, string> properties = null;
 
                 Assert.False(OfficeUtil.File(new FileMailItem(), true, ref properties, Guid.NewGuid(), true, null, string.Empty));
                 Assert.Equal(new[] { "The desktop does not appear to be running. Please launch the desktop before attempting to file emails." }, messages);
-            });
-        }
-
-        private static void TcpClosedPort(Action action)
-        {
-            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable(OutlookBridgeConstants.URIENV, string.Format("net.tcp://localhost:{0}/Desktop", port));
-            try
-            {
-                action();
             }
             finally
             {

@@ -10,7 +10,9 @@ using System.Windows.Forms;
 using TALDAREN.Ui.Office.AddIns.Desktop;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// One collection on xunit's one worker thread (xunit.runner.json): the dialogs share Mono's
+// Windows Forms, whose message queues belong to threads.
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerAssembly)]
 
 namespace TALDAREN.Ui.Office.AddIns.Tests
 {
