@@ -267,7 +267,8 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
         }
 
         /// <summary>
-        /// Files into the folder of the conversation's MailInfoId and records the sequence.
+        /// Files into the folder of the conversation's MailInfoId, with the attachments stored for
+        /// the sequence beside the file (in its folder's "Attachments"), and records the sequence.
         /// </summary>
         public RecommendationFilingResult AutoFileConversation(Guid conversationId, string filename, long sequenceId)
         {
@@ -277,6 +278,14 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
                 if (recommendation.Folder == null || FileInto(recommendation.Folder.Id, filename) == null)
                 {
                     return RecommendationFilingResult.ManuallyFiled;
+                }
+                string attachments = Path.Combine(Path.GetDirectoryName(filename.Replace('\\', Path.DirectorySeparatorChar)), "Attachments");
+                if (Directory.Exists(attachments))
+                {
+                    foreach (string attachment in Directory.GetFiles(attachments, "*", SearchOption.AllDirectories))
+                    {
+                        FileInto(recommendation.Folder.Id, attachment);
+                    }
                 }
                 sequences[sequenceId] = conversationId;
                 return RecommendationFilingResult.Filed;

@@ -21,7 +21,13 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         public void WordFilesToKnownMatterAndFolder()
         {
             string filename = TestEnvironment.NewFile("Letter.docx", "dear sir");
-            TestEnvironment.WhenShown("FileDetailsForm", form => ((FileDetailsForm)form).AcceptRecommendation());
+            TestEnvironment.WhenShown("FileDetailsForm", form =>
+            {
+                // A failed assertion closes the dialog unfiled.
+                Button fileButton = TestEnvironment.Field<Button>(form, "fileButton");
+                Assert.True(fileButton.Enabled);
+                fileButton.PerformClick();
+            });
 
             RecommendationFilingResult result = OfficeUtil.File(ref filename, "Letter.docx", 101, 1002, false);
 
@@ -34,6 +40,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         public void WordFilesByMatterNumber()
         {
             string filename = TestEnvironment.NewFile("Application.docx", "mark");
+            OfficeUtil.Preferences["searchtext"] = "HH-0002";
             TestEnvironment.WhenShown("FileDetailsForm", form =>
             {
                 ((FileDetailsForm)form).Search(string.Empty);
@@ -96,6 +103,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             TestEnvironment.WhenShown("FileDetailsForm", form =>
             {
                 ((FileDetailsForm)form).Details = "Lease";
+                TestEnvironment.Field<ComboBox>(form, "attentionOfCombo").SelectedIndex = 2;
                 form.Size = new System.Drawing.Size(640, 480);
                 form.Close();
             });
@@ -107,15 +115,18 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             Assert.Equal("640", saved["filewindowwidth"]);
             Assert.Equal("480", saved["filewindowheight"]);
             Assert.True(saved.ContainsKey("columnwitdhMatter Number"));
+            Assert.Equal("Sam Patel", saved["attentionof"]);
 
-            string restored = null;
+            string restored = null, attentionOf = null;
             TestEnvironment.WhenShown("FileDetailsForm", form =>
             {
                 restored = ((FileDetailsForm)form).Details;
+                attentionOf = TestEnvironment.Field<ComboBox>(form, "attentionOfCombo").Text;
                 form.Close();
             });
             OfficeUtil.File(ref filename, "Memo.docx", string.Empty, false, out matterId);
             Assert.Equal("Lease", restored);
+            Assert.Equal("Sam Patel", attentionOf);
         }
 
         [Fact]

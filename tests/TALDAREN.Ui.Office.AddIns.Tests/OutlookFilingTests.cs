@@ -77,6 +77,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
 
             Assert.True(OfficeUtil.AutoFile(conversationId, pending, MailItemUtil.ToConversationSequenceId(item.MailData)));
             Assert.True(File.Exists(Path.Combine(TestEnvironment.Store, "HH-0001", "Correspondence", "Final offer.msg")));
+            Assert.True(File.Exists(Path.Combine(TestEnvironment.Store, "HH-0001", "Correspondence", "offer.pdf")));
         }
 
         [Fact]

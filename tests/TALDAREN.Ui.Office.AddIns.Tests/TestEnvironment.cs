@@ -52,12 +52,13 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
 
         /// <summary>
         /// Empties the conversation store, which lies under the temporary folder, and forgets the
-        /// search and folder that an earlier dialog left in the preferences.
+        /// search, folder and attention-of that an earlier dialog left in the preferences.
         /// </summary>
         public static void Reset()
         {
             OfficeUtil.Preferences.Remove("searchtext");
             OfficeUtil.Preferences.Remove("defaultfolder");
+            OfficeUtil.Preferences.Remove("attentionof");
             EmptyConversationStore();
         }
 

@@ -715,7 +715,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                     OfficeUtil.PropertyNamespace = (OfficeUtil.Preferences.ContainsKey("Namespace")) ? OfficeUtil.Preferences["Namespace"] : string.Empty;
                 }
 
-                if (OfficeUtil.Preferences.ContainsKey("searchtext"))
+                if (OfficeUtil.Preferences.ContainsKey("searchtext") && string.IsNullOrEmpty(textBox.Text))
                 {
                     string searchText = OfficeUtil.Preferences["searchtext"];
                     // A saved search of the form "ID:<n>" is not put back in the box.
@@ -782,6 +782,8 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                     Search(string.Format(@"ID:{0}", mailSourceInfoId));
                 }
 
+                // A row selected before the list had a handle may have raised no selection change.
+                OnRecommendationSelected(listView, null);
             }
             catch (Exception ex)
             {
@@ -1193,7 +1195,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                 {
                     OfficeUtil.Preferences["defaultfolder"] = listView.SelectedItems[0].SubItems["Folder"].Text;
                 }
-                OfficeUtil.Preferences["attentionof"] = attentionOfCombo.SelectedText;
+                OfficeUtil.Preferences["attentionof"] = attentionOfCombo.Text;
 
                 // Size is stored only in the Normal state, so a maximized or minimized size is
                 // never saved.
