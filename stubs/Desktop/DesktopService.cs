@@ -160,6 +160,14 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
         }
 
         /// <summary>
+        /// The add-in's paths may hold backslashes, which are no separators on Mono.
+        /// </summary>
+        private static string LocalPath(string path)
+        {
+            return path.Replace('\\', Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
         /// Copies the file into the store under the matter number and the folder's path; null when
         /// no matter holds the folder.
         /// </summary>
@@ -174,8 +182,7 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
                     path.Insert(0, store);
                     string directory = Path.Combine(path.ToArray());
                     Directory.CreateDirectory(directory);
-                    // The add-in's paths may hold backslashes, which are no separators on Mono.
-                    string copy = Path.Combine(directory, Path.GetFileName(filename.Replace('\\', Path.DirectorySeparatorChar)));
+                    string copy = Path.Combine(directory, Path.GetFileName(LocalPath(filename)));
                     File.Copy(filename, copy, true);
                     recentlyUsed.Remove(matter.Id);
                     recentlyUsed.Insert(0, matter.Id);
@@ -279,7 +286,7 @@ namespace TALDAREN.Ui.Office.AddIns.Desktop
                 {
                     return RecommendationFilingResult.ManuallyFiled;
                 }
-                string attachments = Path.Combine(Path.GetDirectoryName(filename.Replace('\\', Path.DirectorySeparatorChar)), "Attachments");
+                string attachments = Path.Combine(Path.GetDirectoryName(LocalPath(filename)), "Attachments");
                 if (Directory.Exists(attachments))
                 {
                     foreach (string attachment in Directory.GetFiles(attachments, "*", SearchOption.AllDirectories))
