@@ -514,7 +514,8 @@ namespace TALDAREN.Ui.Office.AddIns
             string EmailAddress = "";
 
             // Exchange senders have no SMTP address on the item, so it is looked up through the
-            // Exchange user. Any other address type gives an empty string.
+            // Exchange user. Any other address type, or an Exchange entry that is no user (such as a
+            // distribution list), gives an empty string.
             if (mailItem.SenderEmailType == "SMTP")
             {
                 return mailItem.SenderEmailAddress;
@@ -524,7 +525,10 @@ namespace TALDAREN.Ui.Office.AddIns
                 Microsoft.Office.Interop.Outlook.Application ol = new Microsoft.Office.Interop.Outlook.Application();
                 Microsoft.Office.Interop.Outlook.AddressEntry sender = ol.GetNamespace("MAPI").CreateRecipient(mailItem.SenderEmailAddress).AddressEntry;
                 Microsoft.Office.Interop.Outlook.ExchangeUser exchangeUser = sender.GetExchangeUser();
-                EmailAddress = exchangeUser.PrimarySmtpAddress;
+                if (exchangeUser != null)
+                {
+                    EmailAddress = exchangeUser.PrimarySmtpAddress;
+                }
             }
 
             return EmailAddress;
@@ -683,9 +687,9 @@ namespace TALDAREN.Ui.Office.AddIns
                         }
                     }
 
+                    // The finally block below counts this attachment too.
                     if (string.IsNullOrEmpty(fileDisplayName))
                     {
-                        newAttachmentsCount++;
                         continue;
                     }
 

@@ -48,12 +48,21 @@ namespace TALDAREN.Ui.Office.AddIns
 
       try
       {
-        // Only fetches from the bridge while the cache is empty. Entries already written by this
-        // class, such as "archived", make Count nonzero, so a later load keeps the cache instead
-        // of reading from the bridge.
+        // An empty cache takes the bridge's preferences. Entries already written by this class
+        // while the bridge could not be read, such as "archived", are kept over the bridge's.
         if(OfficeUtil.preferences == null || OfficeUtil.preferences.Count == 0)
         {
           OfficeUtil.preferences = new OutlookBridgeProxy().ReadPreferences();
+        }
+        else
+        {
+          foreach(KeyValuePair<string, string> entry in new OutlookBridgeProxy().ReadPreferences())
+          {
+            if(!OfficeUtil.preferences.ContainsKey(entry.Key))
+            {
+              OfficeUtil.preferences[entry.Key] = entry.Value;
+            }
+          }
         }
 
         // A missing "Namespace" key gives an empty string. A failed load sets null instead, and
@@ -123,6 +132,7 @@ namespace TALDAREN.Ui.Office.AddIns
         // ManuallyFiled below.
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
+          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -137,6 +147,7 @@ namespace TALDAREN.Ui.Office.AddIns
           filename = forig;
         }
 
+        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)
@@ -187,6 +198,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
+          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -198,6 +210,7 @@ namespace TALDAREN.Ui.Office.AddIns
           filename = forig;
         }
 
+        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)
@@ -288,6 +301,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
+          form.Dispose();
           return false;
         }
 
@@ -303,6 +317,7 @@ namespace TALDAREN.Ui.Office.AddIns
         if(props == null)
         {
           properties = null;
+          form.Dispose();
           return false;
         }
 
@@ -330,6 +345,7 @@ namespace TALDAREN.Ui.Office.AddIns
           MailItemUtil.RegisterConversation(conversationId, properties);
         }
 
+        form.Dispose();
         return true;
       }
       catch (Exception ex)
@@ -380,6 +396,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
+          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -389,6 +406,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
         OfficeUtil.preferences["archived"] = System.Convert.ToString(archive);
 
+        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)

@@ -125,6 +125,32 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         }
 
         [Fact]
+        public void ShiftSelectingAnAttachmentSelectsItAndItsMailOnce()
+        {
+            MailData mail = new MailData { Subject = "Offer", Filename = TestEnvironment.NewFile("Offer.msg", "offer") };
+            mail.Attachments.Add(TestEnvironment.NewFile("offer.pdf", "pdf"));
+            FileDetailsForm form = new FileDetailsForm();
+            form.FileMailItems = new List<FileMailItem> { new FileMailItem(new Microsoft.Office.Interop.Outlook.MailItemClass(), mail) };
+            TreeViewEx tree = TestEnvironment.Field<TreeViewEx>(form, "treeView");
+            try
+            {
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                tree.SelectedNode = tree.Nodes[0];
+                TestEnvironment.HoldKey(Keys.ShiftKey, true);
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                TestEnvironment.HoldKey(Keys.ShiftKey, false);
+                Assert.Equal(new[] { "Offer", "offer.pdf" }, tree.SelectedNodes.Select(node => node.Text).ToArray());
+
+                tree.SelectedNodes = tree.SelectedNodes;
+                Assert.Equal(new[] { "Offer", "offer.pdf" }, tree.SelectedNodes.Select(node => node.Text).ToArray());
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
         public void RecentlyUsedMatterIsSearchedWhenChosen()
         {
             OfficeUtil.AutoFile(new MailData { Filename = TestEnvironment.NewFile("Order.msg", "order") }, "1012", "Folder");

@@ -75,7 +75,7 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
             Assert.Equal("sam@firm.example", data.FromEmail);
             Assert.Equal("Sam Patel.msg", Path.GetFileName(data.Filename));
             mail.SenderEmailAddress = "/o=Firm/cn=Recipients/cn=nobody";
-            Assert.Throws<NullReferenceException>(() => MailItemUtil.ToMailData(mail));
+            Assert.Equal(string.Empty, MailItemUtil.ToMailData(mail).FromEmail);
         }
 
         [Fact]

@@ -176,6 +176,17 @@ namespace TALDAREN.Ui.Office.AddIns.Tests
         }
 
         /// <summary>
+        /// Holds a key down or lets it go as Mono's X11 driver records the keyboard: ModifierKeys
+        /// reads the key's entry in the driver's key state table.
+        /// </summary>
+        public static void HoldKey(Keys key, bool down)
+        {
+            object keyboard = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            byte[] states = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+            states[(int)key] = (byte)(down ? 0x80 : 0);
+        }
+
+        /// <summary>
         /// Answers the next message box and returns the list that its text will be added to.
         /// </summary>
         public static List<string> AnswerMessageBox(DialogResult answer)

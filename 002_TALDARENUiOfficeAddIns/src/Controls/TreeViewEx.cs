@@ -146,7 +146,11 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
                 // Unpainting must happen while the old nodes are still in the list, because
                 // RemovePaintFromNodes walks it.
                 RemovePaintFromNodes();
-                this.selectedNodes.Clear();
+                // The list the getter gave out, handed back, is kept as it is and not emptied.
+                if (value != this.selectedNodes)
+                {
+                    this.selectedNodes.Clear();
+                }
                 // The passed list is kept by reference and becomes the selection store.
                 this.selectedNodes = value;
                 PaintSelectedNodes();
@@ -500,10 +504,13 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
                     for (int i = 0; i < selectedNodes.Count; i++)
                     {
                         // Count is re-read on every pass, so children appended here are visited
-                        // too and whole subtrees are added.
+                        // too and whole subtrees are added, each node once.
                         foreach (TreeNode node in selectedNodes[i].Nodes)
                         {
-                            selectedNodes.Add(node);
+                            if (!selectedNodes.Contains(node))
+                            {
+                                selectedNodes.Add(node);
+                            }
                         }
                     }
                     PaintSelectedNodes();

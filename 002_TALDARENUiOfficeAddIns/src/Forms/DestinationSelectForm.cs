@@ -112,6 +112,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
         // Index 2 is the Folder column. The row shows the form's FolderName text.
         listView.SelectedItems[0].SubItems[2].Text = form.FolderName;
       }
+      form.Dispose();
     }
 
     /// <summary>

@@ -932,6 +932,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                     listView.SelectedItems[0].SubItems[3].Text = folderSelectForm.FolderName;
                     listView.SelectedItems[0].Tag = recommendation;
                 }
+                folderSelectForm.Dispose();
             }
             catch (Exception ex)
             {
@@ -1828,8 +1829,9 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                     ext = UNKNOWN;
                 }
 
-                // create temp file with extension
-                string tmpPath = string.Format(@"{0}{1}", Path.GetTempFileName(), ext);
+                // create temp file with extension, beside the empty one GetTempFileName creates
+                string tmpName = Path.GetTempFileName();
+                string tmpPath = string.Format(@"{0}{1}", tmpName, ext);
                 File.Create(tmpPath).Close();
 
                 // get the icon
@@ -1848,6 +1850,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                 {
                     // A failed delete is ignored, and the icon is still returned.
                     File.Delete(tmpPath);
+                    File.Delete(tmpName);
                 }
                 catch (Exception)
                 {
