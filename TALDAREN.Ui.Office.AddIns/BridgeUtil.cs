@@ -31,9 +31,9 @@ namespace TALDAREN.Ui.Office.AddIns
         public static T FromString<T>(string xml)
         {
             DataContractSerializer serializer = new DataContractSerializer(typeof(T));
-            using (StringReader sw = new StringReader(xml))
+            using (StringReader sr = new StringReader(xml))
             {
-                using (XmlTextReader xr = new XmlTextReader(sw))
+                using (XmlTextReader xr = new XmlTextReader(sr))
                 {
                     xr.DtdProcessing = DtdProcessing.Prohibit;
                     return (T)serializer.ReadObject(xr);

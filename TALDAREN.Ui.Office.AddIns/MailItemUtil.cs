@@ -386,13 +386,13 @@ namespace TALDAREN.Ui.Office.AddIns
                 return 0;
             }
 
-            byte[] Bytes = System.Text.Encoding.Unicode.GetBytes(data);
-            SHA256Managed Sha256 = new SHA256Managed();
-            byte[] Hashing = Sha256.ComputeHash(Bytes);
+            byte[] bytes = System.Text.Encoding.Unicode.GetBytes(data);
+            SHA256Managed sha256 = new SHA256Managed();
+            byte[] hash = sha256.ComputeHash(bytes);
 
-            long conversationSequenceId1 = BitConverter.ToInt64(Hashing, 0);
-            long conversationSequenceId2 = BitConverter.ToInt64(Hashing, 8);
-            long conversationSequenceId3 = BitConverter.ToInt64(Hashing, 24);
+            long conversationSequenceId1 = BitConverter.ToInt64(hash, 0);
+            long conversationSequenceId2 = BitConverter.ToInt64(hash, 8);
+            long conversationSequenceId3 = BitConverter.ToInt64(hash, 24);
             return conversationSequenceId1 ^ conversationSequenceId2 ^ conversationSequenceId3;
         }
 
@@ -511,7 +511,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
         public static string GetSenderEmailAddress(Microsoft.Office.Interop.Outlook.MailItem mailItem)
         {
-            string EmailAddress = "";
+            string emailAddress = "";
 
             // Exchange senders have no SMTP address on the item, so it is looked up through the
             // Exchange user. Any other address type, or an Exchange entry that is no user (such as a
@@ -527,11 +527,11 @@ namespace TALDAREN.Ui.Office.AddIns
                 Microsoft.Office.Interop.Outlook.ExchangeUser exchangeUser = sender.GetExchangeUser();
                 if (exchangeUser != null)
                 {
-                    EmailAddress = exchangeUser.PrimarySmtpAddress;
+                    emailAddress = exchangeUser.PrimarySmtpAddress;
                 }
             }
 
-            return EmailAddress;
+            return emailAddress;
         }
 
         public static string GetCC(Microsoft.Office.Interop.Outlook.MailItem mailItem)
@@ -740,9 +740,9 @@ namespace TALDAREN.Ui.Office.AddIns
 
             int difference = docNameLength - 255;
 
-            int fileextension = 2;
+            int ellipsisLength = 2;
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Append(documentName.Substring(0, (Path.GetFileNameWithoutExtension(documentName).Length - difference) - fileextension));
+            stringBuilder.Append(documentName.Substring(0, (Path.GetFileNameWithoutExtension(documentName).Length - difference) - ellipsisLength));
             stringBuilder.Append("..");
             stringBuilder.Append(Path.GetExtension(documentName));
             return stringBuilder.ToString();

@@ -66,7 +66,7 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
         /// <summary>
         /// Contains if the trigger if a label edit action should perform.
         /// </summary>
-        private bool TriggerLabelEdit;
+        private bool triggerLabelEdit;
 
         /// <summary>
         /// Contains the label that has been viewed.
@@ -222,7 +222,7 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
                     else
                     {
                         // Start the label edit on the next timer message:
-                        TriggerLabelEdit = true;
+                        triggerLabelEdit = true;
                     }
                 }
             }
@@ -662,9 +662,9 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
         {
             // The edit waits for the next timer message instead of starting in the mouse handler,
             // so a click or double-click can still disarm it.
-            if (TriggerLabelEdit && m.Msg == WM_TIMER)
+            if (triggerLabelEdit && m.Msg == WM_TIMER)
             {
-                TriggerLabelEdit = false;
+                triggerLabelEdit = false;
                 StartLabelEdit();
             }
 
@@ -701,7 +701,7 @@ namespace TALDAREN.Ui.Office.AddIns.Controls
         protected override void OnClick(EventArgs e)
         {
             // Any click disarms a pending edit.
-            TriggerLabelEdit = false;
+            triggerLabelEdit = false;
             base.OnClick(e);
         }
 

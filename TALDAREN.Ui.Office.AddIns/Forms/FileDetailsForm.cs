@@ -565,15 +565,15 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
             {
                 if (node.Checked)
                 {
-                    Form testForm = new Form() { Text = "Email code - " + node.Text };
-                    TextBox tBox = new TextBox();
-                    tBox.Multiline = true;
-                    tBox.ReadOnly = true;
-                    tBox.Dock = DockStyle.Fill;
+                    Form codeForm = new Form() { Text = "Email code - " + node.Text };
+                    TextBox codeBox = new TextBox();
+                    codeBox.Multiline = true;
+                    codeBox.ReadOnly = true;
+                    codeBox.Dock = DockStyle.Fill;
                     FileMailItem item = node.Tag as FileMailItem;
-                    tBox.Text = MailItemUtil.ToConversationSequenceId(item.MailData).ToString();
-                    testForm.Controls.Add(tBox);
-                    testForm.ShowDialog(this);
+                    codeBox.Text = MailItemUtil.ToConversationSequenceId(item.MailData).ToString();
+                    codeForm.Controls.Add(codeBox);
+                    codeForm.ShowDialog(this);
                     break;
                 }
             }
@@ -1347,7 +1347,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                             // This is true only when the sequence id is itself on record and Sent
                             // is not later than the cutoff in this line. The re-file question
                             // below is asked only when it is true.
-                            bool multipleConvSameSB = item.MailData.Sent > new DateTime(4000, 1, 1, 0, 0, 0) ? false : sequenceID != Guid.Empty;
+                            bool sequenceAlreadyFiled = item.MailData.Sent > new DateTime(4000, 1, 1, 0, 0, 0) ? false : sequenceID != Guid.Empty;
                             
                             // A caller-marked new conversation skips the duplicate question and
                             // always gets a fresh id.
@@ -1390,7 +1390,7 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                                     }
                                 }
 
-                                if (multipleConvSameSB)
+                                if (sequenceAlreadyFiled)
                                 {
                                     string question = string.Format("It appears that '{0}' has already been filed, would you like to file it again?", item.MailData.Subject);
 
