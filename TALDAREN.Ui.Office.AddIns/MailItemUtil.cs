@@ -135,8 +135,8 @@ namespace TALDAREN.Ui.Office.AddIns
                     {
                         idx = body.Length - 1;
                     }
-                    /// Outlook has problems preserving this invisible tag across certain
-                    /// protocols, so make it explicit.
+                    // Outlook has problems preserving this invisible tag across certain
+                    // protocols, so make it explicit.
                     string ref_div = string.Format(@"<p class=MsoNormal><span style='font-size:7.0pt;font-family:""Arial"",""sans-serif""color:#e1e1e1;mso-themecolor:text1;mso-themetint:128;mso-style-textfill-fill-color:#7F7F7F;mso-style-textfill-fill-themecolor:text1;mso-style-textfill-fill-alpha:100.0%;mso-style-textfill-fill-colortransforms:""lumm=50000 lumo=50000"";mso-fareast-language:EN-GB'>[{0}:{1}]<o:p></o:p></span></p>", domain, conversationId);
                     body = body.Insert(idx, ref_div);
                 }
@@ -166,7 +166,7 @@ namespace TALDAREN.Ui.Office.AddIns
             }
             catch (UnauthorizedAccessException uae)
             {
-                AddInLogger.Logger.Error($"First attempt to save conversation file failed", uae);
+                AddInLogger.Logger.Error("First attempt to save conversation file failed", uae);
                 System.Threading.Thread.Sleep(250);
                 xmlDoc.Save(propertyFilename);
             }
@@ -298,7 +298,7 @@ namespace TALDAREN.Ui.Office.AddIns
             {
                 Directory.CreateDirectory(seqDir);
             }
-            seqDir = string.Format(@"{0}\{1}", seqDir, Guid.NewGuid().ToString());
+            seqDir = string.Format(@"{0}\{1}", seqDir, Guid.NewGuid());
             String validFilename = GetValidFileName(seqDir.Length, Path.GetFileName(attachment));
 
             string destFilename = Path.Combine(seqDir, validFilename);
@@ -326,12 +326,12 @@ namespace TALDAREN.Ui.Office.AddIns
             List<Guid> conversationIds = new List<Guid>();
             // The leading colon restricts matches to "[domain:guid]" markers. Duplicates are
             // dropped and first-seen order is kept; matching times out after 30 seconds.
-            System.Text.RegularExpressions.Regex rx = new System.Text.RegularExpressions.Regex(":[a-f0-9]{8}(?:-[a-f0-9]{4}){3}-[a-f0-9]{12}", RegexOptions.IgnoreCase, new TimeSpan(0, 0, 30));
+            Regex rx = new Regex(":[a-f0-9]{8}(?:-[a-f0-9]{4}){3}-[a-f0-9]{12}", RegexOptions.IgnoreCase, new TimeSpan(0, 0, 30));
             MatchCollection mc = rx.Matches(value);
             foreach (Match m in mc)
             {
                 Guid gid = Guid.Empty;
-                if (Guid.TryParse(m.Value.Substring(1, m.Value.Length - 1), out gid))
+                if (Guid.TryParse(m.Value.Substring(1), out gid))
                 {
                     if (!conversationIds.Contains(gid))
                     {
@@ -464,7 +464,7 @@ namespace TALDAREN.Ui.Office.AddIns
                 subjectName = string.Format("{0}.msg", subjectName);
                 // A new GUID folder per mail keeps saved copies with the same subject from
                 // overwriting each other.
-                string temporaryDirectory = string.Format(@"{0}\{1}\", Path.GetTempPath(), Guid.NewGuid().ToString());
+                string temporaryDirectory = string.Format(@"{0}\{1}\", Path.GetTempPath(), Guid.NewGuid());
 
                 subjectName = GetValidFileName(temporaryDirectory.Length, subjectName);
 
@@ -561,10 +561,10 @@ namespace TALDAREN.Ui.Office.AddIns
                 // At most 8 addresses are listed and the rest are counted; e.g. 11 recipients give
                 // 8 addresses plus " + 3 others". The result always ends with ";" before that
                 // suffix.
-                if ((trace >= limit))
+                if (trace >= limit)
                 {
                     //Identify 'others'.
-                    others = String.Format(" + {0} others", (recips.Count - (trace)));
+                    others = String.Format(" + {0} others", (recips.Count - trace));
                     break;
                 }
                 Microsoft.Office.Interop.Outlook.PropertyAccessor pa = r.PropertyAccessor;
@@ -602,7 +602,7 @@ namespace TALDAREN.Ui.Office.AddIns
                 if (trace >= limit)
                 {
                     //Identify 'others'.
-                    string others = String.Format(" + {0} others", (recipients.Count - (trace)));
+                    string others = String.Format(" + {0} others", (recipients.Count - trace));
                     builder.Append(others);
                     break;
                 }
@@ -637,7 +637,7 @@ namespace TALDAREN.Ui.Office.AddIns
                     {
                         fileDisplayName += ".msg";
                     }
-                    string temporaryDirectory = string.Format(@"{0}{1}", Path.GetTempPath(), Guid.NewGuid().ToString());
+                    string temporaryDirectory = string.Format(@"{0}{1}", Path.GetTempPath(), Guid.NewGuid());
 
                     fileDisplayName = GetValidFileName(temporaryDirectory.Length, fileDisplayName);
 
@@ -699,7 +699,7 @@ namespace TALDAREN.Ui.Office.AddIns
                     {
                         fileDisplayName = fileDisplayName.Replace(invalid, string.Empty);
                     }
-                    string temporaryDirectory = string.Format(@"{0}{1}", Path.GetTempPath(), Guid.NewGuid().ToString());
+                    string temporaryDirectory = string.Format(@"{0}{1}", Path.GetTempPath(), Guid.NewGuid());
 
                     fileDisplayName = GetValidFileName(temporaryDirectory.Length, fileDisplayName);
 

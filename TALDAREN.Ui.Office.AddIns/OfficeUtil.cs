@@ -126,7 +126,7 @@ namespace TALDAREN.Ui.Office.AddIns
         form.Filenames = new Dictionary<string, string> { { filename, documentName } };
         form.StartPosition = FormStartPosition.CenterParent;
         form.SetMatterAndFolder(matterid, folderid);
-		    form.ShowDialog();
+        form.ShowDialog();
 
         // Abort and Cancel both count as Cancelled. Any other non-OK result is reported as
         // ManuallyFiled below.

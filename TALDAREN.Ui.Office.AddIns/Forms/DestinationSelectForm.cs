@@ -179,9 +179,9 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
       this.changeFolderButton = new System.Windows.Forms.Button();
       this.groupBox = new System.Windows.Forms.GroupBox();
       this.listView = new System.Windows.Forms.ListView();
-      this.nameHeader = (System.Windows.Forms.ColumnHeader)new System.Windows.Forms.ColumnHeader();
-      this.referenceHeader = (System.Windows.Forms.ColumnHeader)new System.Windows.Forms.ColumnHeader();
-      this.folderHeader = (System.Windows.Forms.ColumnHeader)new System.Windows.Forms.ColumnHeader();
+      this.nameHeader = new System.Windows.Forms.ColumnHeader();
+      this.referenceHeader = new System.Windows.Forms.ColumnHeader();
+      this.folderHeader = new System.Windows.Forms.ColumnHeader();
       this.bottomPanel.SuspendLayout();
       this.groupBox.SuspendLayout();
       this.SuspendLayout();

@@ -801,12 +801,12 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
         private void OnRecommendationSelected(object sender, ListViewItemSelectionChangedEventArgs e)
         {
             // Filing needs both a selected row and at least one checked node at any depth.
-            fileButton.Enabled = (listView.SelectedItems.Count == 0 || CheckedNodes.Count == 0) ? false : true;
+            fileButton.Enabled = listView.SelectedItems.Count != 0 && CheckedNodes.Count != 0;
         }
 
         private void OnNodeCheckedChanged(object sender, TreeViewEventArgs e)
         {
-            fileButton.Enabled = (listView.SelectedItems.Count == 0 || CheckedNodes.Count == 0) ? false : true;
+            fileButton.Enabled = listView.SelectedItems.Count != 0 && CheckedNodes.Count != 0;
         }
 
         private void OnSearchTextChanged(object sender, EventArgs e)
@@ -1610,8 +1610,8 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
                     return;
                 }
 
-                Outlook.ItemProperty p = mailItem.ItemProperties.Add("Evolve", Outlook.OlUserPropertyType.olText, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
-                p.Value = string.Format("{0}:{1}", "Evolve", reference.Trim());
+                Outlook.ItemProperty p = mailItem.ItemProperties.Add(MailItemUtil.EVOLVE_PLATFORM, Outlook.OlUserPropertyType.olText, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                p.Value = string.Format("{0}:{1}", MailItemUtil.EVOLVE_PLATFORM, reference.Trim());
 
                 // The property reference is released before the item is saved and released.
                 Marshal.ReleaseComObject(p);
@@ -1637,11 +1637,11 @@ namespace TALDAREN.Ui.Office.AddIns.Forms
 				// through Body.
 				if (mailItem.BodyFormat == Outlook.OlBodyFormat.olFormatHTML || mailItem.BodyFormat == Outlook.OlBodyFormat.olFormatRichText)
 				{
-					mailItem.HTMLBody = MailItemUtil.SetConversation(mailItem.HTMLBody, MailItemUtil.OutlookBodyFormat.HTML, string.Empty, "Evolve", fileItem.MailData.ConversationId);
+					mailItem.HTMLBody = MailItemUtil.SetConversation(mailItem.HTMLBody, MailItemUtil.OutlookBodyFormat.HTML, string.Empty, MailItemUtil.EVOLVE_PLATFORM, fileItem.MailData.ConversationId);
 				}
 				else
 				{
-					mailItem.Body = MailItemUtil.SetConversation(mailItem.Body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, "Evolve", fileItem.MailData.ConversationId);
+					mailItem.Body = MailItemUtil.SetConversation(mailItem.Body, MailItemUtil.OutlookBodyFormat.Plain, string.Empty, MailItemUtil.EVOLVE_PLATFORM, fileItem.MailData.ConversationId);
                 }
                 mailItem.Save();
             }
