@@ -117,7 +117,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
       try
       {
-        FileDetailsForm form = new FileDetailsForm();
+        using FileDetailsForm form = new FileDetailsForm();
 
         // The archive flag is on only when "archived" matches "True" ignoring case. A missing key
         // or any other value turns it off.
@@ -132,7 +132,6 @@ namespace TALDAREN.Ui.Office.AddIns
         // ManuallyFiled below.
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
-          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -147,7 +146,6 @@ namespace TALDAREN.Ui.Office.AddIns
           filename = forig;
         }
 
-        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)
@@ -181,7 +179,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
       try
       {
-        FileDetailsForm form = new FileDetailsForm();
+        using FileDetailsForm form = new FileDetailsForm();
 
         form.Archive = OfficeUtil.Preferences.ContainsKey("archived") && string.Compare(OfficeUtil.Preferences["archived"], bool.TrueString, true) == 0;
         form.Bridge = new WordBridgeProxy();
@@ -198,7 +196,6 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
-          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -210,7 +207,6 @@ namespace TALDAREN.Ui.Office.AddIns
           filename = forig;
         }
 
-        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)
@@ -260,7 +256,7 @@ namespace TALDAREN.Ui.Office.AddIns
           Int32.TryParse(properties["MailInfoSourceID"], out mailInfoID);
         }
 
-        FileDetailsForm form = new FileDetailsForm();
+        using FileDetailsForm form = new FileDetailsForm();
 
         form.Bridge = new OutlookBridgeProxy();
         form.Finder = finder;
@@ -301,7 +297,6 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
-          form.Dispose();
           return false;
         }
 
@@ -317,7 +312,6 @@ namespace TALDAREN.Ui.Office.AddIns
         if(props == null)
         {
           properties = null;
-          form.Dispose();
           return false;
         }
 
@@ -345,7 +339,6 @@ namespace TALDAREN.Ui.Office.AddIns
           MailItemUtil.RegisterConversation(conversationId, properties);
         }
 
-        form.Dispose();
         return true;
       }
       catch (Exception ex)
@@ -375,7 +368,7 @@ namespace TALDAREN.Ui.Office.AddIns
 
       try
       {
-        FileDetailsForm form = new FileDetailsForm();
+        using FileDetailsForm form = new FileDetailsForm();
 
         form.Finder = finder;
         form.Bridge = new OutlookBridgeProxy();
@@ -396,7 +389,6 @@ namespace TALDAREN.Ui.Office.AddIns
 
         if(form.DialogResult == DialogResult.Abort || form.DialogResult == DialogResult.Cancel)
         {
-          form.Dispose();
           return RecommendationFilingResult.Cancelled;
         }
 
@@ -406,7 +398,6 @@ namespace TALDAREN.Ui.Office.AddIns
 
         OfficeUtil.preferences["archived"] = System.Convert.ToString(archive);
 
-        form.Dispose();
         return form.DialogResult == DialogResult.OK ? RecommendationFilingResult.Filed : RecommendationFilingResult.ManuallyFiled;
       }
       catch(Exception ex)
